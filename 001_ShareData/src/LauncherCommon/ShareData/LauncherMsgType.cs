@@ -5,4 +5,5 @@ public enum LauncherMsgType
     String = 1,
     Kick = 2,
     Mode = 3,
+    SessionUse = 4,
 }

@@ -30,7 +30,6 @@ namespace urVitaLauncher
             {
                 try
                 {
-                    wc.OpenReadAsync(new Uri(getUrl));
                     wc.OpenReadCompleted += (sender, e) =>
                     {
                         if (e.Error != null)
@@ -47,6 +46,7 @@ namespace urVitaLauncher
 
                         onResult(result);
                     };
+                    wc.OpenReadAsync(new Uri(getUrl));
                 }
                 catch
                 {
@@ -127,7 +127,7 @@ namespace urVitaLauncher
             var net = GetVersionNumber(remote);
             var curr = GetVersionNumber(current);
 
-            return net.Item1 > curr.Item1 || net.Item2 > curr.Item2 || net.Item3 > curr.Item3; 
+            return (net.Item1, net.Item2, net.Item3).CompareTo((curr.Item1, curr.Item2, curr.Item3)) > 0;
         }
 
         static (int,int,int,int) GetVersionNumber(string version)
