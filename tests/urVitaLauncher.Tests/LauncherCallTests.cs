@@ -14,14 +14,14 @@ namespace urVitaLauncher.Tests
     // LauncherCall run as its users run it, with Mono's registry in a temporary folder.
     public class LauncherCallTests
     {
-        static readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "LauncherCall-" + Guid.NewGuid().ToString("N"))).FullName;
+        static readonly string dir = Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LauncherCall")).FullName;
         static readonly string started = Path.Combine(dir, "started.txt");
 
         static LauncherCallTests()
         {
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(dir, "registry"));
             string program = Path.Combine(dir, "launcher.sh");
-            File.WriteAllText(program, "#!/bin/sh\nprintf '%s' \"$1\" > " + started + "\n");
+            File.WriteAllText(program, "#!/bin/sh\nprintf '%s' \"$1\" > '" + started + "'\n");
             Process.Start("chmod", "+x " + program).WaitForExit();
             using (var key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Classes\\urVitaLauncher"))
             {
