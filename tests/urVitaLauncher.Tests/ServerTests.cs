@@ -54,5 +54,21 @@ namespace urVitaLauncher.Tests
                 server.Off();
             }
         }
+
+        [Fact]
+        public void RefusesPeerAtAnotherAddress()
+        {
+            var server = new Server();
+            server.On();
+            try
+            {
+                // 127.0.0.2 is this machine too, but not the loopback address the local game uses.
+                Assert.Throws<SocketException>(() => new TcpClient("127.0.0.2", 7777).Dispose());
+            }
+            finally
+            {
+                server.Off();
+            }
+        }
     }
 }

@@ -22,7 +22,7 @@ namespace LauncherCall {
                     return;
                 }
 
-                var vitaminSubKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Classes\\urVitaLauncher", true);
+                var vitaminSubKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Classes\\urVitaLauncher");
                 var launcher = vitaminSubKey.GetValue("Launcher").ToString();
                 vitaminSubKey.Close();
 

@@ -42,7 +42,7 @@ namespace urVitaLauncher
                 client.Close();
                 client = null;
             }
-            if (receiveTask != null)
+            if (receiveTask != null && receiveTask.IsCompleted)
             {
                 receiveTask.Dispose();
             }
@@ -54,7 +54,7 @@ namespace urVitaLauncher
             try
             {
                 const int PORT = 7777;
-                server = new TcpListener(IPAddress.Any, PORT);
+                server = new TcpListener(IPAddress.Loopback, PORT);
                 server.Start();
 
                 StartListening();
