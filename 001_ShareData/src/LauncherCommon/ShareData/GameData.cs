@@ -54,11 +54,11 @@ public class IP_Port
 
     public override bool Equals(object obj)
     {
-        var iP_a = obj as IP_Port;
+        var other = obj as IP_Port;
 
-        if (iP_a != null)
+        if (other != null)
         {
-            return _LS_ip == iP_a._LS_ip && _LS_port == iP_a._LS_port && _WS_ip == iP_a._WS_ip && _WS_port == iP_a._WS_port;
+            return _LS_ip == other._LS_ip && _LS_port == other._LS_port && _WS_ip == other._WS_ip && _WS_port == other._WS_port;
 
         }
 
@@ -79,11 +79,11 @@ public class IP_Port
 
     public IP_Port CopyTo()
     {
-        var iP_a = new IP_Port();
-        iP_a._LS_ip = _LS_ip;
-        iP_a._LS_port = _LS_port;
-        iP_a._WS_ip = _WS_ip;
-        iP_a._WS_port = _WS_port;
-        return iP_a;
+        var copy = new IP_Port();
+        copy._LS_ip = _LS_ip;
+        copy._LS_port = _LS_port;
+        copy._WS_ip = _WS_ip;
+        copy._WS_port = _WS_port;
+        return copy;
     }
 }
