@@ -155,8 +155,8 @@ namespace urVitaLauncher
                         // 알림 ToastNotification
                         if (notice.Type == LauncherMsgType.Notice)
                         {
-                            string[] meg = notice.content.Split(':');
-                            windowToast.PushToast(meg[0], meg[1], () =>
+                            string[] titleText = notice.content.Split(':');
+                            windowToast.PushToast(titleText[0], titleText[1], () =>
                             {
                                 Send(c, notice);
                             });
